@@ -889,8 +889,8 @@ public class KillGameMainUI : MonoBehaviour
 				RectTransform _m = _messageContentTrans.parent as RectTransform;
 
 				float _presize = 0;
-				foreach (Transform _t in _messageContentTrans) {
-					RectTransform _t1m = _t.FindChild ("ContentBG") as RectTransform;
+				foreach (Transform _tc in _messageContentTrans) {
+					RectTransform _t1m = _tc.FindChild ("ContentBG") as RectTransform;
 
 					_presize += _t1m.rect.height+60;
 				}

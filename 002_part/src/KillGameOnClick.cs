@@ -3,12 +3,9 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
-using DG.Tweening;
-using Sockets.Socket;
 using System;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
-using MellaDor;
 using UnityEngine.EventSystems;
 /// <summary>
 /// Lobby button handler. All listeners are wired in Start, and most panels are found by hierarchy
@@ -708,7 +705,7 @@ public class KillGameOnClick : MonoBehaviour
         _obj.GetComponent<Button>().interactable = false;
         // The currently shown room list is cleared before the new one is picked, so the callback
         // fills an empty parent.
-        foreach (var item in KillGameMainUI.Instance.currRoomLisTrans)
+        foreach (Transform item in KillGameMainUI.Instance.currRoomLisTrans)
         {
             Destroy(item.gameObject);
         }

@@ -1001,7 +1001,7 @@ public class KillGameRoomUIManager : MonoBehaviour
     #endregion
 
     #region 开始计时
-    public void StartTimeManager(int _time, Callback _call)
+    public void StartTimeManager(int _time, Callback _call = null)
     {
         // Any running countdown is stopped first, so only one timer ever drives the Text.
         StopTimeManager();
@@ -2595,7 +2595,7 @@ public class KillGameRoomUIManager : MonoBehaviour
     #endregion
 
     #region 狼人杀人目标变更
-    public void WolfVictimChange(int _playerIndex, int _target, bool _confirm, bool _isActive)
+    public void WolfVictimChange(int _playerIndex, int _target, bool _confirm, bool _isActive = false)
     {
         // The wolf's position in wolfPartner selects its icon. A seat not in wolfPartner gives -1.
         int _index = wolfPartner.FindIndex(index => _playerIndex == index.n);

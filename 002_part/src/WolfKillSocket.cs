@@ -237,7 +237,7 @@ public class WolfKillSocket : MonoBehaviour
     /// 发送聊天信息
     /// </summary>
     /// <param name="_content"></param>
-    public void SendChatInfor(string _content, int _type)
+    public void SendChatInfor(string _content, int _type = 0)
     {
         JSONObject json = new JSONObject();
         json.AddField("event_type", 6);
