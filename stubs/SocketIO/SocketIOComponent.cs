@@ -82,7 +82,9 @@ namespace SocketIO
                 return;
             SocketIOClient.SocketIO _client = mClient;
             mClient = null;
-            mSending = mSending.ContinueWith(t => _client.DisconnectAsync()).Unwrap().ContinueWith(t => _client.Dispose());
+            // 不再重连，也不 Dispose：服务器同时断开时 SocketIOClient 的重连会取消已释放的令牌，在线程池抛出未捕获异常
+            _client.Options.Reconnection = false;
+            mSending = mSending.ContinueWith(t => _client.DisconnectAsync()).Unwrap();
         }
 
         void Update()
