@@ -612,6 +612,7 @@ public class KillGameRoomUIManager : MonoBehaviour
             _trueBtn.onClick.AddListener(() =>
             {
                 WolfKillMain.Instance.OnClickOnGameBtn(_trueBtn.gameObject);
+                WolfKillMain.Instance.mCurrRequestName = "BadgeTrans";
                 ClickGameBtnUI(true);
                 BadgeTrans(false);
             });
@@ -974,6 +975,7 @@ public class KillGameRoomUIManager : MonoBehaviour
         _btn.onClick.AddListener(() =>
         {
             WolfKillMain.Instance.OnClickOnGameBtn(_btn.gameObject);
+            WolfKillMain.Instance.mCurrRequestName = "Chose";
             _trans.gameObject.SetActive(false);
         });
     }
@@ -1711,6 +1713,9 @@ public class KillGameRoomUIManager : MonoBehaviour
         {
             Transform _players = canvas.FindChild("AllRoomInfor/PlayerInfor/Player_" + (_index + 1));
             _players.FindChild("PlayerBorder").GetComponent<Image>().color = Color.red;
+            // Seated now: StartGameUI hid the chat input while the seat list was still empty.
+            canvas.FindChild("AllRoomInfor/MessageInfor/SendContent").gameObject.SetActive(true);
+            canvas.FindChild("AllRoomInfor/MessageInfor/SendBtn").gameObject.SetActive(true);
         }
 
         UserInforResult _user = null;

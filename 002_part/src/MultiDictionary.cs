@@ -249,13 +249,13 @@ public class MultiDictionary : IEnumerable<MultiDictionary.MultiDictionaryValue>
 	}
 	public object GetKeyFromValue(params object[] _values)
 	{
-		if (_values.Length != this.mValue.Length)
+		if (_values.Length != this.mValueNames.Length)
 		{
 				return null;
 		}
-		for (int i = 0; i != _values.Length; i++)
+		for (int i = 0; i != this.mSize; i++)
 		{
-		    if (this.mValue[i].values.Equals(_values))
+		    if (((System.Collections.IStructuralEquatable)this.mValue[i].values).Equals(_values, System.Collections.StructuralComparisons.StructuralEqualityComparer))
 			{
 				return this.mKeys[i];
 			}

@@ -544,7 +544,7 @@ public class RecoverGame : MonoBehaviour
                             KillGameRoomUIManager.Instance.currentStaus = mCurrentEventDay * 2;
                             if (i != 0)
                             {
-                                _currTimestamp = _json["raw"]["game_log"][i - 1]["timestamp"].n;
+                                _currTimestamp = _json["raw"]["game_log"][i + 1]["timestamp"].n;
                             }
                             else
                             {
@@ -614,9 +614,8 @@ public class RecoverGame : MonoBehaviour
                                 if (_socketEvent2.data["player"].n == _playerIndex - 1)
                                 {
                                     i = j - 1;
-                                    // This reads entry i - 1, which is j - 2. A match at j of 0 or
-                                    // 1 would index below zero.
-                                    _currTimestamp = _json["raw"]["game_log"][i - 1]["timestamp"].n;
+                                    // The gap after the chosen speech is measured from its own entry.
+                                    _currTimestamp = _json["raw"]["game_log"][i + 1]["timestamp"].n;
                                     break;
                                 }
                             }
@@ -666,7 +665,7 @@ public class RecoverGame : MonoBehaviour
                             if (_socketEvent2.data["player"].n == _playerIndex - 1)
                             {
                                 i = j - 1;
-                                _currTimestamp = _json["raw"]["game_log"][i - 1]["timestamp"].n;
+                                _currTimestamp = _json["raw"]["game_log"][i + 1]["timestamp"].n;
                                 break;
                             }
                         }

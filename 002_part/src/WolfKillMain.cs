@@ -185,6 +185,7 @@ public class WolfKillMain : MonoBehaviour {
         {
             // Role indexes 2 to 6 map to panel names, and index 1 has no panel of its own.
             case 1:
+                handleText = "CommonUI";
                 break;
             case 2:
                 handleText = "Wolf";//狼人
@@ -504,7 +505,7 @@ public class WolfKillMain : MonoBehaviour {
         }
         else
         {
-            if (mCurrRequestName == null)
+            if (string.IsNullOrEmpty(mCurrRequestName))
             {
                 KillGameRoomUIManager.Instance.PlayerInforUI(_index);
                 Debuger.Log("查看信息");

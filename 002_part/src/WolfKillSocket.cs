@@ -477,7 +477,7 @@ public class WolfKillSocket : MonoBehaviour
     {
         // user_id is mapped to a 1-based chat index. saveUserInfor is 0-based, hence i - 1.
         string id = t.data["user_id"].ToString();
-        string infor = t.data["content"].ToString();
+        string infor = t.data["content"].str;
 
         int i = KillGameRoomUIManager.Instance.GetChatIndex(id);
         String n = KillGameRoomUIManager.Instance.saveUserInfor[i - 1].user.username;
@@ -1436,7 +1436,7 @@ public class WolfKillSocket : MonoBehaviour
 
             case 45:
                 Debuger.Log(e.data);
-                WolfKillMain.Instance.TalkingContent(e.data["content"].str, int.Parse(e.data["player"].ToString()) + 1, int.Parse(e.data["type"].ToString()),0);
+                WolfKillMain.Instance.TalkingContent(e.data["content"].str, int.Parse(e.data["player"].ToString()), int.Parse(e.data["type"].ToString()),0);
                 Debuger.Log("遗言内容");
                 break;
             case 46:
