@@ -13,6 +13,11 @@ public abstract class Frame : IDisposable
     protected Frame()
     {
         EngineHost.Reset(Path.Combine(Root, "persistent"), Path.Combine(Root, "data"));
+        // A fresh start of the app: nothing loaded yet.
+        PublicResPool.totalTexture2DsDic.Clear();
+        PublicResPool.totalSoundsDic.Clear();
+        PublicResPool.totalAniControllersDic.Clear();
+        PublicResPool.totalSpriteDic.Clear();
     }
 
     public virtual void Dispose()

@@ -122,8 +122,7 @@ public class HallScene
     // profile arrives), then frames until Started.
     public bool Start(StandInServer _server)
     {
-        return EngineHost.RunUntil(() => _server.State.Catalogue.TrueForAll(g => PublicResPool.totalTexture2DsDic.ContainsKey(g.Id.ToString())), 10f, 0.002f)
-            && EngineHost.RunUntil(() => Started);
+        return ServerFrame.LoadGoodsPictures(_server) && EngineHost.RunUntil(() => Started);
     }
 
     public static HallScene Build()

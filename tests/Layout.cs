@@ -70,6 +70,13 @@ public abstract class ServerFrame : Frame
         }
     }
 
+    /// <summary>Small frames until every goods picture the hall asked for is in the pool: the header looks its
+    /// decoration up 2 s of game time after the profile arrives, and game time runs faster than the network here.</summary>
+    public static bool LoadGoodsPictures(StandInServer _server)
+    {
+        return EngineHost.RunUntil(() => _server.State.Catalogue.TrueForAll(g => PublicResPool.totalTexture2DsDic.ContainsKey(g.Id.ToString())), 10f, 0.002f);
+    }
+
     protected static bool Wait(Func<bool> _condition, float _seconds = 10f)
     {
         return EngineHost.RunUntil(_condition, _seconds);

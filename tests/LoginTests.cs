@@ -153,6 +153,7 @@ public class LoginTests : ServerFrame
             _user.Image = "goods/1002.png";
         }
         Hall();
+        Assert.True(LoadGoodsPictures(Server));
         RawImage _pic = mInfo.FindChild("Scroll View/Viewport/Content/PlayerDecorate/Pic").GetComponent<RawImage>();
         RawImage _logo = mHeader.FindChild("HeaderLogo").GetComponent<RawImage>();
         Assert.True(Wait(() => _pic.texture != null && _logo.texture != null));

@@ -149,6 +149,7 @@ public sealed class RoomScene
             else if (_f.FieldType == typeof(Button[]))
                 _f.SetValue(_click, new[] { Layout.Add<Button>(s.Canvas, "HallUI/Hidden/" + _f.Name + "0"), Layout.Add<Button>(s.Canvas, "HallUI/Hidden/" + _f.Name + "1") });
         }
+        ServerFrame.LoadGoodsPictures(_server);
         EngineHost.RunUntil(() => s.Main.userInfor != null && s.Main.userInfor.user != null && s.Main.userInfor.user.id != 0);
         return s;
     }

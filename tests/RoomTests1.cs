@@ -57,7 +57,7 @@ public class RoomTests1 : ServerFrame
     Color BorderColor(int _seat) { return Border(_seat).GetComponent<Image>().color; }
     int Count(string _action) { return Server.ReceivedActions(Rm.Key).Count(a => a == _action); }
     GameObject Find(string _path) { return S.Room.FindChild(_path).gameObject; }
-    void Push(string _kind, string _json, string _target = null) { Assert.True(Server.Push(_target ?? Rm.Key, "game", _kind, _json) > 0); }
+    void Push(string _kind, string _json, string _target = null) { Assert.True(Wait(() => Server.Push(_target ?? Rm.Key, "game", _kind, _json) > 0)); }
 
     [Fact]
     public void R1_EnterRoom_ShowsSeatsNamesAvatarsOwnerAndReadyMarks()

@@ -174,7 +174,7 @@ public class RoomTests2a : RoomGame
     public void R10_DayDeathsThenTheSpeechIsRecordedUploadedAndAnswered()
     {
         Play();
-        Deal(6);
+        Deal(1);
         Ev("{'event_type':3,'status':1}");
         Ev("{'event_type':14}");
         Assert.Equal("第1天白天", S.Text("GameUI/GameType/Text"));
