@@ -118,8 +118,7 @@ public class HallScene
         }
     }
 
-    // Small frames until every goods picture is in the pool (the header looks its decoration up 2 s of game time after the
-    // profile arrives), then frames until Started.
+    // The goods pictures first (see ServerFrame.LoadGoodsPictures), then frames until Started.
     public bool Start(StandInServer _server)
     {
         return ServerFrame.LoadGoodsPictures(_server) && EngineHost.RunUntil(() => Started);

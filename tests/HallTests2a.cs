@@ -4,8 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using GameServer;
 using SocketIO;
-using SocketIOClient;
-using SocketIOClient.Transport;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -71,9 +69,7 @@ public abstract class HallFrame2 : ServerFrame
             List<KeyValuePair<string, string>> _q = new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("auth_code", mToken) };
             for (int i = 0; i + 1 < _query.Length; i += 2)
                 _q.Add(new KeyValuePair<string, string>(_query[i], _query[i + 1]));
-            SocketIOClient.SocketIO _s = new SocketIOClient.SocketIO(new Uri("http://" + mHost), new SocketIOOptions { EIO = 4, Transport = TransportProtocol.WebSocket, Query = _q, Reconnection = false });
-            _s.On("message", r => { lock (Got) Got.Add(r.GetValue(0).ToString()); });
-            _s.ConnectAsync().Wait();
+            SocketIOClient.SocketIO _s = ServerFrame.OpenSocket(mHost, _q, s => s.On("message", r => { lock (Got) Got.Add(r.GetValue(0).ToString()); }));
             mSockets.Add(_s);
             return _s;
         }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using GameServer;
+using SocketIOClient;
+using SocketIOClient.Transport;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -75,6 +78,18 @@ public abstract class ServerFrame : Frame
     public static bool LoadGoodsPictures(StandInServer _server)
     {
         return EngineHost.RunUntil(() => _server.State.Catalogue.TrueForAll(g => PublicResPool.totalTexture2DsDic.ContainsKey(g.Id.ToString())), 10f, 0.002f);
+    }
+
+    /// <summary>Another player's socket.io connection to the stand-in (no engine objects), joined when it returns;
+    /// _handlers are put on it before it connects.</summary>
+    public static SocketIOClient.SocketIO OpenSocket(string _host, IEnumerable<KeyValuePair<string, string>> _query, Action<SocketIOClient.SocketIO> _handlers = null)
+    {
+        SocketIOClient.SocketIO _s = new SocketIOClient.SocketIO(new Uri("http://" + _host),
+            new SocketIOOptions { EIO = 4, Transport = TransportProtocol.WebSocket, Query = _query, Reconnection = false });
+        _handlers?.Invoke(_s);
+        _s.ConnectAsync().Wait();
+        System.Threading.SpinWait.SpinUntil(() => _s.Connected, 5000); // an emit before the namespace is joined is dropped
+        return _s;
     }
 
     protected static bool Wait(Func<bool> _condition, float _seconds = 10f)

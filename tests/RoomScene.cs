@@ -17,8 +17,6 @@ using System.Reflection;
 using System.Text.Json;
 using GameServer;
 using SocketIO;
-using SocketIOClient;
-using SocketIOClient.Transport;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -251,13 +249,7 @@ public sealed class RoomScene
             string _token;
             lock (_server.State)
                 _token = _server.State.Login(_user);
-            mClient = new SocketIOClient.SocketIO(new Uri("http://" + _server.Host), new SocketIOOptions
-            {
-                EIO = 4, Transport = TransportProtocol.WebSocket, Reconnection = false,
-                Query = new[] { new KeyValuePair<string, string>("game", _room.Key), new KeyValuePair<string, string>("auth_code", _token) },
-            });
-            mClient.ConnectAsync().Wait();
-            System.Threading.SpinWait.SpinUntil(() => mClient.Connected, 5000); // an emit before the namespace is joined is dropped
+            mClient = ServerFrame.OpenSocket(_server.Host, new[] { new KeyValuePair<string, string>("game", _room.Key), new KeyValuePair<string, string>("auth_code", _token) });
             Act("{\"action_type\":1}");
         }
 
