@@ -31,6 +31,14 @@ public class HallTests1b : HallTests1
         Transform _list = H.MainUI.FriendViewContent.transform;
         Assert.True(Wait(() => _list.childCount == 3));
         Assert.Equal(new[] { "bob", "carl", "dave" }, Rows(_list, "Text"));
+        // Opening the tab again lists each friend once.
+        Transform[] _old = _list.Cast<Transform>().ToArray();
+        Click("HallUI/MainBtn/Player");
+        EngineHost.Run(1);
+        Click("HallUI/MainBtn/Friends");
+        Assert.True(Wait(() => _list.Cast<Transform>().Any(r => !_old.Contains(r))));
+        EngineHost.Step();
+        Assert.Equal(new[] { "bob", "carl", "dave" }, Rows(_list, "Text"));
         Click(_list.GetChild(0));
         Transform _card = H.Canvas.FindChild("IndInfor(Clone)");
         Assert.True(Wait(() => Tx(_card, Inf + "Name/Text") == "bob"));
@@ -64,13 +72,22 @@ public class HallTests1b : HallTests1
         Assert.Equal(_erin.Id.ToString(), H.Text(Find + "IndInforPar/Common/InforBG/ID/BG/Value"));
         Click(Find + "IndInforPar/Common/InforBG/AddFirends");
         Assert.True(Wait(() => _erin.Requests.Contains(Me.Id)));
-        Http(_erin, "/friends/accept", "id", Me.Id);
+        // A later search's Add sends only the shown user's request.
+        Db(s => _erin.Requests.Clear());
+        H.Get<InputField>("HallUI/Content/Friends/FindPar/Find").text = "hal";
+        Click("HallUI/Content/Friends/FindPar/FindBtn");
+        Assert.True(Wait(() => H.Text(Find + "IndInforPar/Common/InforBG/Name/Text") == "hal"));
+        Click(Find + "IndInforPar/Common/InforBG/AddFirends");
+        Assert.True(Wait(() => _hal.Requests.Contains(Me.Id)));
+        EngineHost.RunUntil(() => false, 0.5f);
+        Assert.Empty(_erin.Requests);
+        Http(_hal, "/friends/accept", "id", Me.Id);
         Transform _list = H.MainUI.FriendViewContent.transform;
-        Assert.True(Wait(() => Rows(_list, "Text").Contains("erin")));
-        Http(Me, "/friends/add", "id", _hal.Id);
-        Http(_hal, "/friends/decline", "id", Me.Id);
+        Assert.True(Wait(() => Rows(_list, "Text").Contains("hal")));
+        Http(Me, "/friends/add", "id", _erin.Id);
+        Http(_erin, "/friends/decline", "id", Me.Id);
         Assert.True(Wait(() => _declined));
-        Assert.Equal(new[] { "erin" }, Rows(_list, "Text"));
+        Assert.Equal(new[] { "hal" }, Rows(_list, "Text"));
         Assert.Empty(H.Errors);
         // An empty search: the server's refusal is shown.
         H.Get<InputField>("HallUI/Content/Friends/FindPar/Find").text = "";
@@ -94,6 +111,12 @@ public class HallTests1b : HallTests1
         Http(_gus, "/friends/add", "id", Me.Id);
         Assert.True(Wait(() => _inbox.childCount == 1));
         Assert.Equal("gus请求添加你为好友", Tx(_inbox.GetChild(0), "Username"));
+        // Another push lists the one waiting request once.
+        Transform _row = _inbox.GetChild(0);
+        Server.Push(Me.Id.ToString(), "notify", "message", "{\"type\":101}");
+        Assert.True(Wait(() => _inbox.Cast<Transform>().Any(r => r != _row)));
+        EngineHost.Step();
+        Assert.Equal(new[] { "gus请求添加你为好友" }, Rows(_inbox, "Username"));
         Assert.Empty(H.Errors);
     }
 
@@ -104,15 +127,14 @@ public class HallTests1b : HallTests1
         Click("HallUI/Content/StartGame/Announcement");
         Transform _board = H.Canvas.FindChild("HallUI/Content/BelletinBoard");
         Assert.True(Wait(() => _board.gameObject.activeSelf));
-        // Title, content and time are shown as their JSON text (quoted): the code reads them with ToString, not str.
-        Assert.Equal("\"每日签到\"|\"连续签到七天可获得装扮奖励\"|\"2017-06-02 10:00:00\"|2||\"欢迎来到狼人杀\"|\"祝大家游戏愉快\"|\"2017-06-01 10:00:00\"|1||",
+        Assert.Equal("每日签到|连续签到七天可获得装扮奖励|2017-06-02 10:00:00|2||欢迎来到狼人杀|祝大家游戏愉快|2017-06-01 10:00:00|1||",
             H.MainUI.annoucementText.text.Replace('\n', '|'));
         Click("HallUI/Content/BelletinBoard/Board/Close");
         Assert.False(_board.gameObject.activeSelf);
         Db(s => s.Announcements.Clear());
         Click("HallUI/Content/StartGame/Announcement");
         Assert.True(_board.gameObject.activeSelf);
-        Assert.StartsWith("\"每日签到\"", H.MainUI.annoucementText.text);
+        Assert.StartsWith("每日签到", H.MainUI.annoucementText.text);
         Assert.Empty(H.Errors);
     }
 
@@ -194,13 +216,12 @@ public class HallTests1b : HallTests1
         Click(Rank + "Btns/ScoreBtn");
         EngineHost.Run(1);
         Assert.Equal(new[] { "bob 50", "alice 0" }, Rows(_score, "Name", "ScoreTex/Value"));
-        // 31 minutes later the first click drops the rows, the next one loads them again and restarts the window.
+        // 31 minutes later a click shows the server's current list, once, and restarts the window.
         PlayerPrefs.SetFloat("RankingReferTime", PlayerPrefs.GetFloat("RankingReferTime") - 31);
         Click(Rank + "Btns/ScoreBtn");
-        EngineHost.Step();
-        Assert.Equal(0, _score.childCount);
-        Click(Rank + "Btns/ScoreBtn");
         Assert.True(Wait(() => Rows(_score, "Name", "ScoreTex/Value").Contains("bob 99")));
+        EngineHost.Run(1);
+        Assert.Equal(new[] { "bob 99", "alice 0" }, Rows(_score, "Name", "ScoreTex/Value"));
         Assert.Equal(System.DateTime.Now.Hour * 60 + System.DateTime.Now.Minute, PlayerPrefs.GetFloat("RankingReferTime"), 1f);
     }
 

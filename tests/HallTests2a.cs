@@ -109,6 +109,7 @@ public class HallTests2a : HallFrame2
         Assert.False(h.OnClick.speechTimeBtnArray[2].interactable); // 75 s and twelve players preselected
         Assert.False(h.OnClick.gameNumBtnArray[2].interactable);
         Layout.Click(h.OnClick.speechTimeBtnArray[3]); // Ninety
+        Layout.Click(h.OnClick.speechTimeBtnArray[0]); // Thirty
         Layout.Click(h.OnClick.gameNumBtnArray[0]); // Nine
         Assert.True(h.OnClick.speechTimeBtnArray[2].interactable);
         Assert.False(h.OnClick.gameNumBtnArray[0].interactable);
@@ -117,7 +118,7 @@ public class HallTests2a : HallFrame2
         Layout.Click(h.OnClick.creatRoomOk);
         Room r = null;
         Assert.True(Wait(() => (r = RoomNamed("wolves")) != null && Joined(h, r)), string.Join("\n", h.Errors));
-        Assert.Equal((2, 90, "abcdef"), (r.GameType, r.SpeechTimeout, r.Password));
+        Assert.Equal((2, 30, "abcdef"), (r.GameType, r.SpeechTimeout, r.Password));
         Assert.False(_ui.gameObject.activeSelf);
         Assert.False(h.Game.isMatch);
     }

@@ -1250,6 +1250,7 @@ public class KillGameMainUI : MonoBehaviour
 			currentRankingType = JsonUtility.FromJson<RankingInforResult> (_t);
 		} else {
 			RankingInforResult _t2 = JsonUtility.FromJson<RankingInforResult> (_t);
+			currentRankingType.list.Clear ();
 			for (int i = 0; i < _t2.list.Count; i++) {
 				currentRankingType.list.Add (_t2.list [i]);
 			}
@@ -1336,6 +1337,8 @@ public class KillGameMainUI : MonoBehaviour
 		Callback<string> _call = (_t) => {
 			Debuger.Log(_t);
 			FriendsInforResult = JsonUtility.FromJson<FriendsInforResult>(_t);
+			foreach (Transform _item in FriendViewContent.transform)
+				Destroy(_item.gameObject);
 
 			for (int i = 0; i < FriendsInforResult.list.Count; i++) {
 				GameObject _go = PrefabsManager.Instance.InstanceObj(PrefabsManager.Instance.FriendsPrefabs);
@@ -1368,6 +1371,8 @@ public class KillGameMainUI : MonoBehaviour
 
 
 		Transform _parm = uiParent.FindChild ("InforList/InforPar");
+		foreach (Transform _item in _parm)
+			Destroy (_item.gameObject);
 
 		for (int i = 0; i < _friendsAddInforResult.list.Count; i++) {
 
@@ -1480,10 +1485,10 @@ public class KillGameMainUI : MonoBehaviour
 		JSONObject jjLog=new JSONObject(_str);
 		JSONObject temp=jjLog["messages"];
 		for(int i=temp.Count-1;i>=0;i--){
-			string content=temp[i]["content"].ToString();
-			string time=temp[i]["created_at"].ToString();
+			string content=temp[i]["content"].str;
+			string time=temp[i]["created_at"].str;
 			string id=temp[i]["id"].ToString();
-			string title=temp[i]["title"].ToString();
+			string title=temp[i]["title"].str;
 			sb.Append(title+"\n"+content+"\n"+time+"\n"+id+"\n\n");
 		}
 		annoucementText.text=sb.ToString();

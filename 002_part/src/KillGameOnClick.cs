@@ -368,8 +368,7 @@ public class KillGameOnClick : MonoBehaviour
     /// </summary>
     public void CreatRoomEvent()
     {
-        // These defaults apply only if the selector names below fall outside their name checks.
-        // Otherwise the OnClickChose calls overwrite them.
+        // The OnClickChose calls below overwrite these defaults.
         mSpeechTime = 30;
         mGameType = 1;
         var creatRoomUI = uicanvas.FindChild("HallUI/Content/StartGame/Content/CreatRoomUI");
@@ -424,8 +423,10 @@ public class KillGameOnClick : MonoBehaviour
             item.interactable = true;
         }
         _obj.GetComponent<Button>().interactable = false;
-        // An option whose name matches none of these checks keeps the previous mSpeechTime, or the
-        // value of 30 set in CreatRoomEvent.
+        if (_obj.name == "Thirty")
+        {
+            mSpeechTime = 30;
+        }
         if (_obj.name == "Sixty")
         {
             mSpeechTime = 60;
@@ -613,6 +614,7 @@ public class KillGameOnClick : MonoBehaviour
             var _findTrans = uicanvas.FindChild("HallUI/Content/Friends/FindFriends");
             JSONObject _json = new JSONObject(_str);
             //退出按钮事件
+            _findTrans.FindChild("Mask").GetComponent<Button>().onClick.RemoveAllListeners();
             _findTrans.FindChild("Mask").GetComponent<Button>().onClick.AddListener(() =>
             {
                 _findTrans.gameObject.SetActive(false);
@@ -631,6 +633,7 @@ public class KillGameOnClick : MonoBehaviour
             _findTrans.FindChild("IndInforPar/Common/InforBG/Sex/BG/Value").GetComponent<Text>().text = _sex;
             StartCoroutine(LoadingHeader(_playerHeader, _userInforResult.user.header));
             _findTrans.gameObject.SetActive(true);
+            _findTrans.FindChild("IndInforPar/Common/InforBG/AddFirends").GetComponent<Button>().onClick.RemoveAllListeners();
             _findTrans.FindChild("IndInforPar/Common/InforBG/AddFirends").GetComponent<Button>().onClick.AddListener(() =>
             {
                 Callback<string> _addInfor = (_str1) =>
@@ -818,12 +821,14 @@ public class KillGameOnClick : MonoBehaviour
         // negative, and temp<0 forces a refresh.
         float tempTimeTxt = tempDate.Minute + tempDate.Hour * 60;//刷新时间按分钟计时
         bool hasKey = PlayerPrefs.HasKey("RankingReferTime");
+        bool _isStale = false;
         if (hasKey)
         {
             //30分钟刷新
             var temp = tempTimeTxt - PlayerPrefs.GetFloat("RankingReferTime");
             if (temp < 0 || temp >= 30)
             {
+                _isStale = true;
                 // When the cache is stale, rows under every ranking panel are cleared. All boards
                 // are siblings under charmingPar.parent.
                 foreach (Transform Item in KillGameMainUI.Instance.charmingPar.parent)
@@ -838,9 +843,10 @@ public class KillGameOnClick : MonoBehaviour
         string _currRankingPanel = KillGameMainUI.Instance.currRankingTrans.name;
         Callback<string> callBack1 = (str) => { KillGameMainUI.Instance.SetRankingInfor(str); };
         Callback<string> callBack2 = (str) => { KillGameMainUI.Instance.SetMySelfRank(str, _currRankingPanel); };
-        // An empty panel, either never loaded or cleared above, triggers a fetch and restarts the
-        // 30-minute window. Otherwise the cached rows are kept and only the layout is redone.
-        if (KillGameMainUI.Instance.currRankingTrans.childCount == 0)
+        // An empty panel, or a stale one whose rows are cleared above at the end of this frame,
+        // triggers a fetch and restarts the 30-minute window. Otherwise the cached rows are kept
+        // and only the layout is redone.
+        if (KillGameMainUI.Instance.currRankingTrans.childCount == 0 || _isStale)
         {
             PlayerPrefs.SetFloat("RankingReferTime", tempTimeTxt);
             PostToSevers.Instance.GetRanking(_rankType, callBack1, "1");
