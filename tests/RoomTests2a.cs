@@ -144,6 +144,12 @@ public class RoomTests2a : RoomGame
         Tap("GameOperaUI/Cancel");
         Sent("{'action_type':5,'request_id':'w3','response':{'kill':-1,'save':false}}");
         Assert.False(S.Game.requestDis.ContainsKey("Save") || On("PlayerInfor/OnClickMask"));
+        // False answers at once, long before the timer would.
+        Msg("{'event_type':11}");
+        Msg("{'event_type':10,'request_id':'w4','timeout':600000,'data':{'victim':2,'saved':true,'killed':false}}");
+        Tap("GameUI/Witch/False");
+        Sent("{'action_type':5,'request_id':'w4','response':{'kill':-1,'save':false}}");
+        Assert.False(On("GameUI/Witch"));
         Assert.Empty(S.Errors);
     }
 
@@ -161,6 +167,10 @@ public class RoomTests2a : RoomGame
         Assert.Equal("Wolf", Role(3));
         Assert.Contains("系统消息：你查看了3号的身份,他是一个狼人", Lines(0));
         Msg("{'event_type':12,'request_id':'s2','timeout':20000}");
+        // Night 1's answered confirm does not answer night 2's check.
+        int _sent = Count();
+        Confirm();
+        NothingSentAfter(_sent);
         Seat(6);
         Confirm();
         Sent("{'action_type':5,'request_id':'s2','response':5}");

@@ -143,7 +143,6 @@ public class RoomTests2b : RoomGame
         S.Ui.HunterKill();
         Tap("GameUI/Hunter/Kill");
         Assert.True(Shows(24) && On("PlayerInfor/OnClickMask"));
-        S.Game.AddRequestInDis(true, "Gan", string.Empty);
         Seat(5);
         Confirm();
         Assert.True(Dead(5) && !_guide.isGuide && !On("PlayerInfor/OnClickMask"));

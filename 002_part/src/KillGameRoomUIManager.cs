@@ -453,6 +453,7 @@ public class KillGameRoomUIManager : MonoBehaviour
             _prefabs.gameObject.SetActive(false);
             _data.AddField("kill", -1);
             _data.AddField("save", false);
+            WolfKillSocket.Instance.SendRequest(5, WolfKillMain.Instance.requestDis["Save"], _data);
         });
 
         _confirmBtn.onClick.AddListener(() =>
@@ -1789,6 +1790,7 @@ public class KillGameRoomUIManager : MonoBehaviour
                 DayAndNightSwitch(false);
             }
             WolfKillMain.Instance.isStartGame = true;
+            WolfKillMain.Instance.mCurrRequestName = null;
             int _major = (int)e.data["major"].n;
             // -1 means no sheriff. Otherwise major is a 0-based seat, and VoteStyle takes it
             // 1-based.

@@ -505,7 +505,7 @@ public class WolfKillMain : MonoBehaviour {
         }
         else
         {
-            if (string.IsNullOrEmpty(mCurrRequestName))
+            if (mCurrRequestName == null)
             {
                 KillGameRoomUIManager.Instance.PlayerInforUI(_index);
                 Debuger.Log("查看信息");
@@ -565,8 +565,9 @@ public class WolfKillMain : MonoBehaviour {
                             mCurrChosePlayer.GetComponent<Outline>().enabled = false;
                             mCurrChosePlayer = null;
                             // With the request name cleared, the next player click opens a profile
-                            // instead of choosing a target.
+                            // instead of choosing a target, and a later confirm sends nothing.
                             mCurrRequestName = null;
+                            confirmBtn.onClick.RemoveAllListeners();
                         }
                     }
                     else

@@ -1100,6 +1100,8 @@ public class WolfKillSocket : MonoBehaviour
                 SoundManager.PlayTempSound(PublicResPool.totalSoundsDic["GameStart"], 1f);
                 KillGameRoomUIManager.Instance.StartGameUI(true);
                 WolfKillMain.Instance.isStartGame = true;
+                // No request is pending yet, so a seat click opens that player's card.
+                WolfKillMain.Instance.mCurrRequestName = null;
                 break;
             case 3:
 
