@@ -1,4 +1,4 @@
-// Part of the stand-in for the Unity engine: vectors, Quaternion, Color, Rect, Mathf, Random, LayerMask, Ray.
+// Part of the stand-in for the Unity engine: vectors, Color, Rect, Mathf, Random, LayerMask, Ray.
 using System;
 using System.Globalization;
 
@@ -73,14 +73,6 @@ namespace UnityEngine
         public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
         public static Vector4 zero { get { return new Vector4(0, 0, 0, 0); } }
         public override string ToString() { return "(" + F.S(x) + ", " + F.S(y) + ", " + F.S(z) + ", " + F.S(w) + ")"; }
-    }
-
-    // Rotations are not applied by the stand-in; Quaternion exists for Instantiate's overloads.
-    public struct Quaternion
-    {
-        public float x, y, z, w;
-        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
     }
 
     public struct Color

@@ -271,8 +271,7 @@ namespace UnityEngine.Networking
 
         public void SetRequestHeader(string name, string value) { mHeaders[name] = value; }
 
-        public UnityWebRequestAsyncOperation Send() { return SendWebRequest(); }
-        public UnityWebRequestAsyncOperation SendWebRequest()
+        public UnityWebRequestAsyncOperation Send()
         {
             if (mTask == null) mTask = Net.Send(method, url, mBody, mHeaders);
             return new UnityWebRequestAsyncOperation { webRequest = this };

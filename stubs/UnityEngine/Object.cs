@@ -28,14 +28,6 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) { return Instantiate(original, null, false); }
         public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate(original, position, rotation, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            Object copy = Instantiate(original, parent, true);
-            Transform t = (copy as GameObject)?.transform ?? (copy as Component)?.transform;
-            if (t != null) t.position = position;
-            return copy;
-        }
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -50,8 +42,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original, null, false); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent, false); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (!IsNull(obj)) World.ScheduleDestroy(obj, t); }
@@ -126,13 +116,7 @@ namespace UnityEngine
                 if (componentType == typeof(RectTransform) && !(transform is RectTransform)) ReplaceTransform(new RectTransform());
                 return transform;
             }
-            foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                foreach (Type t in new[] { r.m_Type0, r.m_Type1 })
-                {
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
-                }
-            }
+            if (typeof(EventSystems.UIBehaviour).IsAssignableFrom(componentType) && !(transform is RectTransform)) ReplaceTransform(new RectTransform());
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.mGameObject = this;
             Cloner.InitSerializedFields(c);
