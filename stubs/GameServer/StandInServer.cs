@@ -575,8 +575,8 @@ namespace GameServer
             return Json(new JsonObject { ["hash"] = hash, ["key"] = key });
         }
 
-        // The control API over HTTP, for a separate process (the example): push, received actions, SMS codes,
-        // replays and payments.
+        // The control API over HTTP, for a separate process (the example): push, received actions, SMS codes
+        // and replays. Payments are credited only in process (Paid).
         Reply Control(Req r)
         {
             switch (r.Path)
@@ -589,8 +589,6 @@ namespace GameServer
                     return State.SmsCodes.TryGetValue(r.Q("phone") ?? string.Empty, out string code) ? Json(new JsonObject { ["code"] = code }) : Err(404);
                 case "/standin/replay":
                     return Json(new JsonObject { ["id"] = State.AddReplay(r.Body, (r.Q("users") ?? string.Empty).Split(',').Select(x => Int(x, -1))) });
-                case "/standin/paid":
-                    return Paid(r.Q("transid")) ? Ok() : Err(404);
             }
             return Err(404);
         }

@@ -20,7 +20,6 @@ namespace UnityEngine
             SceneManager.Reset();
             Application.Reset(persistentDataPath, dataPath);
             PlayerPrefs.Load();
-            AndroidBilling.AnswerPaid = false;
             Input.Reset();
             Microphone.Reset();
             Caching.CleanCache();

@@ -177,14 +177,12 @@ namespace UnityEngine
     }
 
     // Billing answers unpaid, on the next frame, by calling orderBack(result) on every live component that has it.
-    // Only a test sets AnswerPaid; EngineHost.Reset clears it.
-    public static class AndroidBilling
+    // Only the server stand-in's in-process Paid, called by a test, credits a purchase.
+    internal static class AndroidBilling
     {
-        public static bool AnswerPaid;
-
         internal static void StartPay(string transid)
         {
-            string result = "{\"result\":\"" + (AnswerPaid ? "paid" : "unpaid") + "\",\"transid\":\"" + transid.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"}";
+            string result = "{\"result\":\"unpaid\",\"transid\":\"" + transid.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"}";
             World.NextFrame.Add(() =>
             {
                 foreach (MonoBehaviour mb in World.Behaviours.ToArray())
