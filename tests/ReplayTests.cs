@@ -154,8 +154,12 @@ public class ReplayTests : ServerFrame
     public void ReplayKeepsRecordedGapsAndJumpsToADay()
     {
         RoomScene _s = Scene(12, "PlayerInfor_Tweently");
+        lock (Server.State)
+            Server.State.Files.Remove("clips/c2.mp3");
         RecoverGame.Instance.RecoverDataFromJson(Replay());
         float _start = At(() => _s.Game.isStartGame);
+        // The file host answers 404 for c2, so that speech has no clip (the jump below skips it).
+        Assert.Equal(new[] { "c1" }, RecoverGame.Instance.mRecoverRecordArray.Keys);
         Assert.Equal(new Vector3(1200, 50, 0), _s.Seat(12).position);
         Assert.Equal("p12", _s.Text("PlayerInfor/Player_12/Name"));
         Transform _days = _s.Room.FindChild("RecoverBtn/SwitchDay/SwitchPar");

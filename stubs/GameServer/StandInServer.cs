@@ -175,8 +175,11 @@ namespace GameServer
         {
             ServerState s = State;
             string p = r.Path;
+            // The file host: a GET for a name with an extension (no API path has one) is a file: held, or 404.
             if (r.Method == "GET" && s.Files.TryGetValue(p.TrimStart('/'), out var file))
                 return new Reply(200, file.Type, file.Data);
+            if (r.Method == "GET" && Path.HasExtension(p))
+                return new Reply(404, "text/plain; charset=utf-8", Encoding.UTF8.GetBytes("Not Found"));
             if (p.StartsWith("/standin/"))
                 return Control(r);
             switch (p)
