@@ -347,15 +347,20 @@ public class ResourceTests : Frame
     [Fact]
     public void MessengerHelperKeptAcrossScenesAndCleansUp()
     {
-        var _table = (Dictionary<string, Delegate>)typeof(Messenger).GetField("mEventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        _table["Refresh"] = new Callback(() => { });
+        Messenger.mEventTable["Refresh"] = new Callback(() => { });
         GameObject _helper = new GameObject("Helper", typeof(MessengerHelper));
+        new GameObject("SceneObject");
+        // A scene load takes the scene's objects but keeps the helper, so its table stays.
         SceneManager.LoadScene(2);
         EngineHost.Step();
-        Assert.NotNull(GameObject.Find("Helper"));
-        Assert.Single(_table);
-        _helper.SetActive(false);
-        Assert.Empty(_table);
+        Assert.Null(GameObject.Find("SceneObject"));
+        Assert.True(GameObject.Find("Helper").activeInHierarchy);
+        Assert.Equal(new[] { "Refresh" }, Messenger.mEventTable.Keys);
+        // When the helper goes, the table is cleaned up.
+        UnityEngine.Object.Destroy(_helper);
+        EngineHost.Step();
+        Assert.Null(GameObject.Find("Helper"));
+        Assert.Empty(Messenger.mEventTable);
     }
 
     [Fact]
