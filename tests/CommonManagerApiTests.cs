@@ -72,11 +72,15 @@ public class CommonManagerApiTests : Frame
         File.WriteAllText(_file, "{\"a\":1}");
         List<string> _calls = new List<string>();
         CommonManagerAPI.DownLoadAssetBundleDirectly("file://" + _file, new object[] { 1 }, (_o, _a) => _calls.Add(((TextAsset)_o).text + _a[0]), _a => _calls.Add("fail"));
-        CommonManagerAPI.LoadFromCacheOrDownload("file://" + _file + ".x", 3, new object[] { 2 }, (_o, _a) => _calls.Add("ok"), _a => _calls.Add("fail" + _a[0]));
+        object[] _args = { 2 };
+        CommonManagerAPI.LoadFromCacheOrDownload("file://" + _file, 3, _args, (_o, _a) => _calls.Add(((TextAsset)_o).text + _a[0]), _a => _calls.Add("fail"));
+        // The cached load keeps its own copy of the arguments.
+        _args[0] = 9;
+        CommonManagerAPI.LoadFromCacheOrDownload("file://" + _file + ".x", 3, new object[] { 4 }, (_o, _a) => _calls.Add("ok"), _a => _calls.Add("fail" + _a[0]));
         EngineHost.Run(0.1f);
-        Assert.Equal(new[] { "{\"a\":1}1", "fail2" }, _calls);
-        Assert.True(Caching.IsVersionCached("file://" + _file + ".x", 3));
+        Assert.Equal(new[] { "{\"a\":1}1", "{\"a\":1}2", "fail4" }, _calls);
         Assert.Null(GameObject.Find("DownLoadWWW"));
+        Assert.Null(GameObject.Find("LoadFromCacheOrDownload"));
     }
 
     [Fact]
@@ -113,10 +117,15 @@ public class CommonManagerApiTests : Frame
     {
         Animator _anim = new GameObject("Role").AddComponent<Animator>();
         CoroutineTask<float> _task = CommonManagerAPI.GetNextAnimatorStateLength(_anim);
-        CommonManagerAPI.GetNextAnimatorStateLength(null);
-        EngineHost.Step();
+        CoroutineTask<float> _failed = CommonManagerAPI.GetNextAnimatorStateLength(null);
+        // Marked unset: the task writes the state's length (0, the stand-in's animator plays nothing) at the
+        // end of the frame; a read that throws leaves it as it was.
+        _task.arg = -1f;
+        _failed.arg = -1f;
+        Assert.NotNull(GameObject.Find("GetNextAnimatorStateLength"));
         EngineHost.Step();
         Assert.Equal(0f, _task.arg);
+        Assert.Equal(-1f, _failed.arg);
         Assert.Null(GameObject.Find("GetNextAnimatorStateLength"));
     }
 }
