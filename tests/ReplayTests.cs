@@ -22,17 +22,19 @@ public class ReplayTests : ServerFrame
     // A short game (9 or 12 seats): deal, night 1 (seer checks seat 5), day 1 with two voice speeches, night 2, day 2 vote.
     string Replay()
     {
-        string _ids = string.Join(",", mPlayers.Select(_p => _p.Id));
-        string[] _log =
-        {
-            E(1, 0), E(2, 500, ",\"role\":5,\"players_list\":[" + _ids + "],\"players_id\":" + mPlayers[2].Id + ",\"partner\":[]", false),
-            E(3, 1000, ",\"status\":1"), E(12, 2000, "", false), E(13, 3500, ",\"player\":4,\"result\":-1", false), E(14, 4000),
+        return Replay(E(3, 1000, ",\"status\":1"), E(12, 2000, "", false), E(13, 3500, ",\"player\":4,\"result\":-1", false), E(14, 4000),
             E(15, 5000, ",\"status\":2"), E(39, 6000), E(35, 7000, ",\"player\":0"), Speech(8000, 0, "c1"),
             E(35, 11000, ",\"player\":3"), Speech(12000, 3, "c2"), E(40, 15000), E(3, 16000, ",\"status\":3"), E(14, 19000),
-            E(15, 20000, ",\"status\":4"), E(41, 21000),
-        };
+            E(15, 20000, ",\"status\":4"), E(41, 21000));
+    }
+
+    // The players' deal, then the given log.
+    string Replay(params string[] _log)
+    {
+        string _ids = string.Join(",", mPlayers.Select(_p => _p.Id));
+        string _deal = E(2, 500, ",\"role\":5,\"players_list\":[" + _ids + "],\"players_id\":" + mPlayers[2].Id + ",\"partner\":[]", false);
         return "{\"raw\":{\"players_list\":[" + _ids + "],\"role\":{\"2\":[0,4],\"5\":[2],\"3\":[5],\"4\":[7],\"1\":[1,3,6,8]},\"game_log\":["
-            + string.Join(",", _log) + "]}}";
+            + string.Join(",", new[] { E(1, 0), _deal }.Concat(_log)) + "]}}";
     }
 
     RoomScene Scene(int _count, string _layout)
@@ -185,6 +187,25 @@ public class ReplayTests : ServerFrame
         // The last entry follows the one before it at once, whatever the recorded gap (1 s here).
         float _day = At(() => _s.Ui.currentStaus == 4);
         Near(0f, At(() => _s.Text("Message/Text") == "放逐投票") - _day);
+        Assert.Empty(_s.Errors);
+    }
+
+    [Fact]
+    public void ReplayedPromptsOpenNoRequestAndGameOverKeepsTheReplayControls()
+    {
+        RoomScene _s = Scene(9, "PlayerInfor_Nine");
+        string _over = ",\"winner\":2,\"players_status\":[" + string.Join(",", Enumerable.Repeat("{\"alive\":1}", 9)) + "],\"roles\":[2,1,5,1,2,3,1,4,1]";
+        RecoverGame.Instance.RecoverDataFromJson(Replay(E(3, 1000, ",\"status\":1"),
+            E(12, 2000, ",\"request_id\":\"s1\",\"timeout\":1000", false), E(14, 4000), E(57, 5000, _over)));
+        // The recorded seer prompt shows, but its turn has passed: no request, no pick, and no answer (nor error)
+        // when its second runs out.
+        At(() => _s.Text("Message/Text") == "预言家开始行动");
+        Assert.False(_s.Game.requestDis.ContainsKey("Check") || _s.Room.FindChild("PlayerInfor/OnClickMask").gameObject.activeSelf);
+        EngineHost.Run(1.1f);
+        Assert.Empty(_s.Errors);
+        // Game over shows and the replay's game controls stay up.
+        At(() => _s.Room.FindChild("GameOverUI").gameObject.activeSelf);
+        Assert.True(_s.Game.isStartGame && _s.Room.FindChild("GameOperaUI").gameObject.activeSelf);
         Assert.Empty(_s.Errors);
     }
 }

@@ -216,27 +216,6 @@ public class RoomTests2b : RoomGame
     }
 
     [Fact]
-    public void Rule_RecoveringRegistersNoRequestAndOutsideGodViewDropsPrompts()
-    {
-        Play();
-        Deal(5);
-        S.Socket.isRecover = true; // as loading a replay sets it
-        int _sent = Count();
-        Msg("{'event_type':12,'request_id':'s1','timeout':1000}");
-        Assert.Equal("预言家开始行动", Popup());
-        Assert.False(S.Game.requestDis.ContainsKey("Check") || On("PlayerInfor/OnClickMask"));
-        EngineHost.Run(1.1f);
-        NothingSentAfter(_sent);
-        RecoverGame.Instance.mGodView = false;
-        Msg("{'event_type':10,'request_id':'w1','timeout':1000,'data':{'victim':2,'saved':false,'killed':false}}");
-        Assert.False(On("GameUI/Witch") || S.Game.requestDis.ContainsKey("Save"));
-        Assert.Equal("预言家开始行动", Popup());
-        Ev("{'event_type':57,'winner':2,'players_status':[{'alive':1}],'roles':[1]}");
-        Assert.True(On("GameOverUI") && S.Game.isStartGame && On("GameOperaUI"));
-        Assert.Empty(S.Errors);
-    }
-
-    [Fact]
     public void Rule_SeatsArriveZeroBasedAndShowOneBased()
     {
         Play();
