@@ -68,7 +68,7 @@ public class LoginTests : ServerFrame
     }
 
     [Fact]
-    public void LoginFromScene0ShowsTheHallHeader()
+    public void LoginFromScene0OpensTheHall()
     {
         User _user;
         lock (Server.State)
@@ -84,12 +84,10 @@ public class LoginTests : ServerFrame
 
         Type("Login/PassWord", "secret123");
         Click("Login/LoginBtn");
+        // The hall opens on the user's header (what it shows: HallHeaderShowsTheProfile).
         Assert.True(Wait(() => mHeader != null && T(mHeader, "HeaderBG/NameBG/Text") == "Alice"));
         Assert.Equal(2, SceneIndex);
         Assert.StartsWith(_user.Id + "_", PlayerPrefs.GetString("token"));
-        Assert.Equal(_user.Id.ToString(), T(mHeader, "HeaderBG/ID/Text"));
-        Assert.Equal("0", T(mHeader, "HeaderBG/Score/Text"));
-        Assert.Equal("1000", T(mHeader, "HeaderBG/Money/Text"));
     }
 
     [Theory, InlineData(true), InlineData(false)]
