@@ -175,8 +175,11 @@ namespace GameServer
         {
             ServerState s = State;
             string p = r.Path;
+            // The file host: a GET for a name with an extension (no API path has one) is a file: held, or 404.
             if (r.Method == "GET" && s.Files.TryGetValue(p.TrimStart('/'), out var file))
                 return new Reply(200, file.Type, file.Data);
+            if (r.Method == "GET" && Path.HasExtension(p))
+                return new Reply(404, "text/plain; charset=utf-8", Encoding.UTF8.GetBytes("Not Found"));
             if (p.StartsWith("/standin/"))
                 return Control(r);
             switch (p)
@@ -575,8 +578,8 @@ namespace GameServer
             return Json(new JsonObject { ["hash"] = hash, ["key"] = key });
         }
 
-        // The control API over HTTP, for a separate process (the example): push, received actions, SMS codes,
-        // replays and payments.
+        // The control API over HTTP, for a separate process (the example): push, received actions, SMS codes
+        // and replays. Payments are credited only in process (Paid).
         Reply Control(Req r)
         {
             switch (r.Path)
@@ -589,8 +592,6 @@ namespace GameServer
                     return State.SmsCodes.TryGetValue(r.Q("phone") ?? string.Empty, out string code) ? Json(new JsonObject { ["code"] = code }) : Err(404);
                 case "/standin/replay":
                     return Json(new JsonObject { ["id"] = State.AddReplay(r.Body, (r.Q("users") ?? string.Empty).Split(',').Select(x => Int(x, -1))) });
-                case "/standin/paid":
-                    return Paid(r.Q("transid")) ? Ok() : Err(404);
             }
             return Err(404);
         }
