@@ -219,6 +219,7 @@ public class HallTests1b : HallTests1
         // 31 minutes later a click shows the server's current list, once, and restarts the window.
         PlayerPrefs.SetFloat("RankingReferTime", PlayerPrefs.GetFloat("RankingReferTime") - 31);
         Click(Rank + "Btns/ScoreBtn");
+        System.Threading.Thread.Sleep(300); // the fetch is answered before the next frame; the old rows are gone by then
         Assert.True(Wait(() => Rows(_score, "Name", "ScoreTex/Value").Contains("bob 99")));
         EngineHost.Run(1);
         Assert.Equal(new[] { "bob 99", "alice 0" }, Rows(_score, "Name", "ScoreTex/Value"));

@@ -238,6 +238,8 @@ namespace UnityEngine
 
         internal static void Step(float dt)
         {
+            // A Destroy asked for between steps (a test's click) belongs to the frame that ended; it is done before the next Update.
+            RunDestroys();
             Time.Advance(dt);
             Action[] next = NextFrame.ToArray();
             NextFrame.Clear();
@@ -259,15 +261,20 @@ namespace UnityEngine
             Dispatch("LateUpdate");
             Dispatch("OnGUI");
             Resume(c => c.waitFor is WaitForEndOfFrame);
+            RunDestroys();
+            Input.EndFrame();
+            SceneManager.LoadPending();
+            Coroutines.RemoveAll(c => c.Dead);
+        }
+
+        static void RunDestroys()
+        {
             foreach (PendingDestroy d in sDestroys.ToArray())
             {
                 if (d.due > Time.time) continue;
                 sDestroys.Remove(d);
                 DestroyNow(d.obj);
             }
-            Input.EndFrame();
-            SceneManager.LoadPending();
-            Coroutines.RemoveAll(c => c.Dead);
         }
 
         static void Dispatch(string message)
