@@ -42,10 +42,9 @@ public class CommonManagerApiTests : Frame
         Assert.Equal(new object[] { "moved" }, _got);
         CommonManagerAPI.LerpAlpha(_obj, "_Color", 0f, 0.5f, 0.1f);
         EngineHost.Run(0.25f);
-        Assert.Equal(0.25f, _obj.GetComponent<Renderer>().material.GetColor("_TintColor").a, 3);
+        Assert.Equal(0.25f, _obj.GetComponent<Renderer>().material.GetColor("_Color").a, 3);
         EngineHost.Run(0.3f);
-        Assert.Equal(0f, _obj.GetComponent<Renderer>().material.GetColor("_TintColor").a);
-        Assert.Equal(1f, _obj.GetComponent<Renderer>().material.GetColor("_Color").a);
+        Assert.Equal(0f, _obj.GetComponent<Renderer>().material.GetColor("_Color").a);
         Assert.Null(GameObject.Find("CommonManagerAPILerpAlpha"));
     }
 

@@ -12,16 +12,16 @@ using Xunit;
 public class CourseRes : BaseRes
 {
     public AudioClip night;
-    public Texture bg;
+    public Texture2D bg;
     public RuntimeAnimatorController idle;
     public GameObject seat;
     public AudioClip[] clips = new AudioClip[2];
     public List<Texture> texs = new List<Texture> { null };
-    internal readonly List<int> bars = new List<int>();
+    internal readonly List<float> bars = new List<float>();
     internal string error;
     internal bool done, loadFlagSeen;
 
-    void ShowLoadBar(int _p) { bars.Add(_p); }
+    void ShowLoadBar(float _p) { bars.Add(_p); }
     void LoadResError(string _e) { error = _e; }
     void OnLoadComplete()
     {
@@ -64,7 +64,7 @@ public class ResourceTests : Frame
         + "\"fogDensity\":\"0.1\",\"fogStart\":\"1\",\"fogEnd\":\"50\",\"flareStrength\":\"1\",\"haloStrength\":\"0.5\",\"flareFadeSpeed\":\"3\"},"
         + "\"CourseLightmaps\":[{\"LightmapNameFar\":\"Lightmap-0_comp_dir\",\"URL_Far\":\"lm/far.png\",\"LightmapNameNear\":\"Lightmap-0_comp_light\",\"URL_Near\":\"lm/near.png\",\"version\":1}],"
         + "\"ActiveGameObject\":[" + Placed("Door", "obj/door.prefab") + "],\"StaticGameObject\":[" + Placed("Wall", "obj/wall.prefab") + "],"
-        + "\"AcitveAniControllerList\":[{\"controllerName\":\"u1Role\",\"targetObjPath\":\"Scene/Role\"}],\"StaticAniControllerList\":[],"
+        + "\"AcitveAniControllerList\":[{\"controllerName\":\"u1Role\",\"targetObjPath\":\"Scene/Role\"}],\"StaticAniControllerList\":[{\"controllerName\":\"u1Role\",\"targetObjPath\":\"Scene/Statue\"},{\"controllerName\":\"u1Role\",\"targetObjPath\":\"Scene/Guard\"}],"
         + "\"OtherRes\":[" + Entry("Seat", "obj/seat.prefab") + "],\"OtherAniRes\":[" + Entry("Wave", "ani/wave.controller", "controllerName") + "],"
         + "\"TexturesList\":[" + Entry("u1Bg", "tex/bg.png") + "," + Entry("u1Card", _texture2) + "],"
         + "\"AudioList\":[" + Entry("u1Night", "snd/night.mp3") + "," + Entry("u1Day", "snd/day.mp3") + "],"
@@ -76,7 +76,7 @@ public class ResourceTests : Frame
             "tex/bg.png", "tex/card.png", "snd/night.mp3", "snd/day.mp3", "ani/role.controller", "ani/idle.controller" })
             Asset(_f);
         Transform _root = Layout.Path(null, "Course");
-        Layout.Add<Animator>(_root, "Scene/Role");
+        Layout.With(_root, new[] { typeof(Animator) }, "Scene/Role", "Scene/Statue", "Scene/Guard");
         GameObject _loader = Layout.Path(_root, "Loader").gameObject;
         if (_names.Length > 0)
             _loader.AddComponent<PropertyNames>().names.AddRange(_names);
@@ -97,14 +97,17 @@ public class ResourceTests : Frame
         Assert.Equal("day", PublicResPool.totalSoundsDic["u1Day"].name);
         Assert.NotNull(PublicResPool.totalTexture2DsDic["u1Card"]);
         Assert.True(PublicResPool.totalAniControllersDic.ContainsKey("wave"));
-        // The role's controller was assigned, then dropped from the pool at completion; unused ones stay.
+        // The role's controller was assigned to the role and both static objects, then dropped from the pool at
+        // completion; unused ones stay.
+        foreach (string _user in new[] { "Role", "Statue", "Guard" })
+            Assert.Same(_scene.FindChild("Role").GetComponent<Animator>().runtimeAnimatorController, _scene.FindChild(_user).GetComponent<Animator>().runtimeAnimatorController);
         Assert.NotNull(_scene.FindChild("Role").GetComponent<Animator>().runtimeAnimatorController);
         Assert.False(PublicResPool.totalAniControllersDic.ContainsKey("u1Role"));
         Transform _door = _scene.FindChild("Door");
         Assert.False(_door.gameObject.activeSelf);
         Assert.Equal(new Vector3(1, 2, 3), _door.localPosition);
         Assert.Equal(new Vector3(2, 2, 2), _scene.FindChild("Wall").localScale);
-        Assert.Single(LightmapSettings.lightmaps);
+        Assert.Equal("far near", LightmapSettings.lightmaps[0].lightmapFar.name + " " + LightmapSettings.lightmaps[0].lightmapNear.name);
         Assert.True(RenderSettings.fog);
         Assert.Equal(50f, RenderSettings.fogEndDistance);
         Assert.Equal(0.5f, RenderSettings.fogColor.r);
@@ -117,6 +120,17 @@ public class ResourceTests : Frame
         Assert.Same(_res.night, _res.clips[1]);
         Assert.Same(PublicResPool.totalTexture2DsDic["u1Card"], _res.texs[0]);
         Assert.Empty(_res.bars);
+    }
+
+    [Fact]
+    public void CourseLogicStringLoadsLikeTheTestAsset()
+    {
+        (LoadRes _load, CourseRes _res, Transform _scene) = Course(Config("tex/card.png"));
+        _load.courseMainLogicRes = _load.TestLoadJson.text;
+        _load.TestLoadJson = null;
+        Assert.True(EngineHost.RunUntil(() => _res.done));
+        Assert.Equal(11, _load.dwonCompleteCount);
+        Assert.NotNull(_scene.FindChild("Wall"));
     }
 
     [Fact]
@@ -193,6 +207,11 @@ public class ResourceTests : Frame
         Assert.Equal(9, _d["k5"].values[1]);
         Assert.Null(_d["k5"]["role"]);
         Assert.Null(_d["k9"]);
+        Assert.True(_d.Add("k0", "p0"));
+        Assert.Null(_d["k0"]["seat"]);
+        _d["k0"]["seat"] = 0;
+        Assert.Equal("k0", _d.GetKeyFromValue("p0", 0));
+        Assert.True(_d.Remove("k0"));
         Assert.True(_d.ContainsValue("p2") && _d.ContainsKey("k6") && !_d.ContainsValue("p9"));
         Assert.Equal("k3", _d.GetKeyFromValue("p3", 3));
         Assert.Null(_d.GetKeyFromValue("p3", 4));

@@ -130,22 +130,22 @@ public class BaseRes : MonoBehaviour
     private object GetRes(Type _type ,string _name)
     {
         object _res = null;
-        // Exact type match only, so a Texture2D field falls through to the component branch, not
-        // to the texture dictionary.
+        // A Texture field or one of its subclasses, such as Texture2D, is filled from the texture
+        // dictionary.
         if( _type.Equals(typeof( AudioClip ) ) )
         {
             _res = PublicResPool.totalSoundsDic[_name];
-        }else if(_type.Equals(typeof( Texture ) ) )
+        }else if(typeof( Texture ).IsAssignableFrom(_type))
         {
             _res = PublicResPool.totalTexture2DsDic[_name];
         }else if (_type.Equals(typeof(RuntimeAnimatorController)))
         {
             _res = PublicResPool.totalAniControllersDic[_name];
         }
-        else if (!_type.Equals(typeof(GameObject)))
+        else if (typeof(Component).IsAssignableFrom(_type))
         {
-            // Any other type is taken as a component on a prefab registered through OtherResValue;
-            // a missing name throws KeyNotFoundException.
+            // A component type is taken from a prefab registered through OtherResValue; any other
+            // type is the registered asset itself. A missing name throws KeyNotFoundException.
             GameObject _prefab = mOtherRes[_name] as GameObject;
 
             _res =  _prefab.GetComponent(_type);

@@ -130,8 +130,12 @@ public class CommonManagerAPI : MonoBehaviour
     public static Coroutine LerpPosition(GameObject _object, Vector3 _to, float _delta, float _precision ,object[] _args, Callback<object[]> _callBack)
     {
         CommonManagerAPI tmp = CreatInstance("CommonManagerAPILerpPosition");
-        object[] _copyArgs = new object[_args.Length];
-        _args.CopyTo( _copyArgs , 0 );
+        object[] _copyArgs = null;
+        if (_args != null)
+        {
+            _copyArgs = new object[_args.Length];
+            _args.CopyTo( _copyArgs , 0 );
+        }
         return tmp.StartCoroutine(tmp.LerpPositionAnimation(_object, tmp.gameObject, _to, _delta, _precision , _copyArgs , _callBack));
     }
 
@@ -153,6 +157,12 @@ public class CommonManagerAPI : MonoBehaviour
         while (Vector3.Distance(_object.transform.position, _to) > _precision)
         {
             yield return new WaitForSeconds(0.02f);
+            //如果对象丢失则删除无效类并退出
+            if (_object == null)
+            {
+                Destroy(_apiObject);
+                yield break;
+            }
             _object.transform.position = Vector3.Lerp(_object.transform.position, _to, _delta);
         }
         // Snaps to the exact target after reaching the precision.
@@ -194,8 +204,9 @@ public class CommonManagerAPI : MonoBehaviour
     {
         //目标透明度剪切
         _targetAlpha = Mathf.Clamp(_targetAlpha, 0, 1);
-        // A lower bound of 0.01 keeps the division below finite.
-        _delta = Mathf.Clamp(_delta, 0.01f, 1);
+        // A lower bound of 0.01 keeps the division below finite; an upper bound below 1 keeps the
+        // alpha changing, so the loop ends.
+        _delta = Mathf.Clamp(_delta, 0.01f, 0.99f);
 
         //修改颜色
         Color _color = _object.GetComponent<Renderer>().material.GetColor(_colorShaderName);
@@ -222,10 +233,9 @@ public class CommonManagerAPI : MonoBehaviour
         {
             yield return new WaitForSeconds(_timer);
             _alpha *= _delta;
-            // The colour is read from _colorShaderName but always written to "_TintColor".
-            _object.GetComponent<Renderer>().material.SetColor("_TintColor", new Color(_color.r, _color.g, _color.b, _alpha));
+            _object.GetComponent<Renderer>().material.SetColor(_colorShaderName, new Color(_color.r, _color.g, _color.b, _alpha));
         }
-        _object.GetComponent<Renderer>().material.SetColor("_TintColor", new Color(_color.r, _color.g, _color.b, _targetAlpha));
+        _object.GetComponent<Renderer>().material.SetColor(_colorShaderName, new Color(_color.r, _color.g, _color.b, _targetAlpha));
         //clear collection 删除无效类
         Destroy(_apiObject);
     }
@@ -336,6 +346,7 @@ public class CommonManagerAPI : MonoBehaviour
                 _failCallBack.Invoke(_args);
             }
             Debuger.LogError(_www.error + " + " + _url);
+            _www.Dispose();
             _www = null;
             Destroy(this.gameObject);
             yield break;
@@ -359,6 +370,7 @@ public class CommonManagerAPI : MonoBehaviour
                 _failCallBack.Invoke(_args);
             }
         }
+        _www.Dispose();
         _www = null;
         Destroy(this.gameObject);
     }

@@ -46,8 +46,8 @@ public class LoadRes : MonoBehaviour
     private bool isLoadMode;
 
     /// <summary>
-    /// Loading from the test JSON also starts the animator controller loaders. When they finish,
-    /// they start the scene object loaders.
+    /// Loading from the test JSON or the course logic JSON also starts the animator controller
+    /// loaders. When they finish, they start the scene object loaders.
     /// </summary>
     private void Start()
     {
@@ -63,6 +63,7 @@ public class LoadRes : MonoBehaviour
             else if (courseMainLogicRes != string.Empty)
             {
                 ParseLoadJson(courseMainLogicRes);
+                LoadAniController(courseMainLogicRes);
             }
         }
     }
@@ -143,7 +144,7 @@ public class LoadRes : MonoBehaviour
         {
             TextAsset resConfig = wwwArray[0].assetBundle.mainAsset as TextAsset;
         }
-        wwwArray[0].assetBundle.Unload(false);
+        if (wwwArray[0].assetBundle) wwwArray[0].assetBundle.Unload(false);
     }
 
     private IEnumerator LoadCourseConfigData(string url,int version)
@@ -178,7 +179,7 @@ public class LoadRes : MonoBehaviour
         if (ShowError(wwwArray[0], logicUrl))
         {
         }
-        wwwArray[0].assetBundle.Unload(false);
+        if (wwwArray[0].assetBundle) wwwArray[0].assetBundle.Unload(false);
 
         logicConfigUrl = urlPrefix + logicConfigUrl;
         wwwArray[0] = WWW.LoadFromCacheOrDownload(logicConfigUrl, logicConfigVersion);
@@ -190,7 +191,7 @@ public class LoadRes : MonoBehaviour
             // pass.
             DownloadCourseRes(JsonMapper.ToObject(courseResConfig.text), false);
         }
-        wwwArray[0].assetBundle.Unload(false);
+        if (wwwArray[0].assetBundle) wwwArray[0].assetBundle.Unload(false);
     }
 
 
@@ -293,7 +294,7 @@ public class LoadRes : MonoBehaviour
             string URL = (string)aniControllerList["URL"];
             URL = urlPrefix + URL;
             int version = (int)aniControllerList["version"];
-            www = WWW.LoadFromCacheOrDownload(URL, version);
+            www = wwwArray[1] = WWW.LoadFromCacheOrDownload(URL, version);
             yield return www;
             // The bundle is unloaded and counted even when it is not used, so progress still
             // advances when isDownload is false.
@@ -306,7 +307,7 @@ public class LoadRes : MonoBehaviour
                     PublicResPool.totalAniControllersDic.Add(controllerName, aniController);
                 }
             }
-            www.assetBundle.Unload(false);
+            if (www.assetBundle) www.assetBundle.Unload(false);
             dwonCompleteCount++;
             aniControllerList = null;
 
@@ -397,6 +398,7 @@ public class LoadRes : MonoBehaviour
             return;
         }
         dwonCompleteCount = 0;
+        dwonTotalCount = data["AudioList"].Count + data["TexturesList"].Count + data["OtherRes"].Count;
         // isLoadMode is true only for the non-downloading pass, which is the only pass that
         // reports progress.
         isLoadMode = !isDown;
@@ -443,7 +445,7 @@ public class LoadRes : MonoBehaviour
             {
             }
 
-            www = WWW.LoadFromCacheOrDownload(URL, objVersion);
+            www = wwwArray[2] = WWW.LoadFromCacheOrDownload(URL, objVersion);
             yield return www;
             if (ShowError(www, URL) && isDownload)
             {
@@ -516,7 +518,7 @@ public class LoadRes : MonoBehaviour
             string URL = (string)audioList["URL"];
             URL = urlPrefix + URL;
             int version = (int)audioList["version"];
-            www = WWW.LoadFromCacheOrDownload(URL, version);
+            www = wwwArray[3] = WWW.LoadFromCacheOrDownload(URL, version);
             yield return www;
 
             if (ShowError(www, URL) && isDownload)
@@ -536,7 +538,7 @@ public class LoadRes : MonoBehaviour
                 }
             }
             dwonCompleteCount++;
-            www.assetBundle.Unload(false);
+            if (www.assetBundle) www.assetBundle.Unload(false);
             audioList = null;
         }
         www = null;
@@ -559,7 +561,7 @@ public class LoadRes : MonoBehaviour
             string URL = (string)texturesList["URL"];
             URL = urlPrefix + URL;
             int version = (int)texturesList["version"];
-            www = WWW.LoadFromCacheOrDownload(URL, version);
+            www = wwwArray[4] = WWW.LoadFromCacheOrDownload(URL, version);
             yield return www;
 
             if (ShowError(www, URL) && isDownload)
@@ -578,7 +580,7 @@ public class LoadRes : MonoBehaviour
                 }
 
             }
-            www.assetBundle.Unload(false);
+            if (www.assetBundle) www.assetBundle.Unload(false);
             dwonCompleteCount++;
             texturesList = null;
         }
@@ -602,7 +604,7 @@ public class LoadRes : MonoBehaviour
             string URL = (string)otherRes["URL"];
             URL = urlPrefix + URL;
             int version = (int)otherRes["version"];
-            www = WWW.LoadFromCacheOrDownload(URL, version);
+            www = wwwArray[5] = WWW.LoadFromCacheOrDownload(URL, version);
             yield return www;
 
             if (ShowError(www, URL) && isDownload)
@@ -612,7 +614,7 @@ public class LoadRes : MonoBehaviour
             }
 
             dwonCompleteCount++;
-            www.assetBundle.Unload(false);
+            if (www.assetBundle) www.assetBundle.Unload(false);
             otherRes = null;
         }
         otherRess = null;
@@ -633,7 +635,7 @@ public class LoadRes : MonoBehaviour
             string URL = (string)otherRes["URL"];
             URL = urlPrefix + URL;
             int version = (int)otherRes["version"];
-            www = WWW.LoadFromCacheOrDownload(URL, version);
+            www = wwwArray[6] = WWW.LoadFromCacheOrDownload(URL, version);
             yield return www;
 
             if (ShowError(www, URL) && isDownload)
@@ -644,7 +646,7 @@ public class LoadRes : MonoBehaviour
             }
 
             dwonCompleteCount++;
-            www.assetBundle.Unload(false);
+            if (www.assetBundle) www.assetBundle.Unload(false);
             otherRes = null;
         }
         otherRess = null;
@@ -688,24 +690,27 @@ public class LoadRes : MonoBehaviour
                 yield return null;
             }
 
-            www = WWW.LoadFromCacheOrDownload(URLFar, lightmapVersionFar);
+            www = wwwArray[9] = WWW.LoadFromCacheOrDownload(URLFar, lightmapVersionFar);
             yield return www;
 
             if (ShowError(www, URLFar) && isDownload)
             {
                 Debug.Log("加载光照贴图1");
+                temp.lightmapFar = www.assetBundle.mainAsset as Texture2D;
             }
+            if (www.assetBundle) www.assetBundle.Unload(false);
             if (Caching.IsVersionCached(URLNear, lightmapVersionNear) && !isDownload)
             {
                 yield return null;
             }
 
-            www = WWW.LoadFromCacheOrDownload(URLNear, lightmapVersionNear);
+            www = wwwArray[9] = WWW.LoadFromCacheOrDownload(URLNear, lightmapVersionNear);
             yield return www;
 
             if (ShowError(www, URLNear) && isDownload)
             {
                 Debug.Log("加载光照贴图2");
+                temp.lightmapNear = www.assetBundle.mainAsset as Texture2D;
             }
 
             // The lightmap slot comes from the near lightmap's name: the text after the first '-'
@@ -717,7 +722,7 @@ public class LoadRes : MonoBehaviour
             DatasTemp[lmIndex] = temp;//跳转关卡时，光照顺序不会丢掉。
 
             temp = null;
-            www.assetBundle.Unload(false);
+            if (www.assetBundle) www.assetBundle.Unload(false);
             dwonCompleteCount++;
         }
         if (isDownload)
@@ -753,7 +758,7 @@ public class LoadRes : MonoBehaviour
                 Debug.Log("****");
             }
 
-            www = WWW.LoadFromCacheOrDownload(URL, objVersion);
+            www = wwwArray[9] = WWW.LoadFromCacheOrDownload(URL, objVersion);
             yield return www;
             if (ShowError(www, URL) && isDownload)
             {
@@ -800,8 +805,9 @@ public class LoadRes : MonoBehaviour
             gameObject.transform.root.FindChild(tarPath).GetComponent<Animator>().runtimeAnimatorController =
                 PublicResPool.totalAniControllersDic[aniControllerName] as RuntimeAnimatorController;
 
-            // Static controllers are dropped from the pool immediately after they are assigned.
-            PublicResPool.totalAniControllersDic.Remove(aniControllerName);
+            // As with active objects, the name is recorded so that the controller is removed only
+            // after the whole load completes; several objects may share it.
+            deleteControllerList.Add(aniControllerName);
         }
 
         JsonData OtherData = data["OtherData"];
@@ -832,8 +838,8 @@ public class LoadRes : MonoBehaviour
                 }
             }
         }
-        // Active-object controllers stay in the pool until everything has loaded, then are removed
-        // here. Static-object controllers are removed as soon as they are assigned.
+        // Controllers assigned to active and static objects stay in the pool until everything has
+        // loaded, then are removed here.
         for (int i = 0, count = deleteControllerList.Count; i < count; i++)
         {
             string controllerName = deleteControllerList[i];
@@ -878,9 +884,8 @@ public class LoadRes : MonoBehaviour
         // The progress bar is updated only when DownloadCourseRes was called with isDown false.
         if (isLoadMode)
         {
-            // Both counters are int, so this sends 0 until dwonCompleteCount reaches
-            // dwonTotalCount, then 1. For example, 3 / 8 sends 0.
-            SendMessage("ShowLoadBar", dwonCompleteCount / dwonTotalCount, SendMessageOptions.DontRequireReceiver);
+            // Sends the loaded fraction, from 0 to 1. For example, 3 of 8 sends 0.375.
+            SendMessage("ShowLoadBar", (float)dwonCompleteCount / dwonTotalCount, SendMessageOptions.DontRequireReceiver);
         }
         return true;
     }

@@ -82,8 +82,8 @@ public class MultiDictionary : IEnumerable<MultiDictionary.MultiDictionaryValue>
 		}
 	}
 	/// <summary>
-	/// Rejects a null key or more values than names; fewer are kept, leaving later names without a
-	/// slot. Duplicate keys are stored, and lookups find the first.
+	/// Rejects a null key or more values than names; fewer are kept, and later names read null until
+	/// set. Duplicate keys are stored, and lookups find the first.
 	/// </summary>
 	public bool Add(object _key, params object[] _values)
 	{
@@ -98,7 +98,7 @@ public class MultiDictionary : IEnumerable<MultiDictionary.MultiDictionaryValue>
 		}
 		this.AddKey(_key);
 		MultiDictionary.MultiDictionaryValue tmpValue;
-		tmpValue = new MultiDictionary.MultiDictionaryValue(tmpLen, this);
+		tmpValue = new MultiDictionary.MultiDictionaryValue(this.mValueNames.Length, this);
 		for (int i = 0; i != _values.Length; i++)
 		{
 			tmpValue.values[i] = _values[i];

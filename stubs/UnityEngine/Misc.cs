@@ -259,7 +259,7 @@ namespace UnityEngine
         public static float fogDensity, fogStartDistance, fogEndDistance, flareStrength, haloStrength, flareFadeSpeed;
     }
 
-    public sealed class LightmapData { }
+    public sealed class LightmapData { public Texture2D lightmapFar, lightmapNear; }
     public sealed class LightmapSettings
     {
         public static LightmapData[] lightmaps = new LightmapData[0];
