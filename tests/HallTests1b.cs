@@ -18,6 +18,7 @@ public class HallTests1b : HallTests1
             foreach (string _n in new[] { "bob", "carl", "dave" })
             {
                 User _f = Add(_n);
+                _f.GoodCharacter = 0;
                 _f.Friends.Add(u.Id);
                 u.Friends.Add(_f.Id);
                 _bob ??= _f;
@@ -55,6 +56,15 @@ public class HallTests1b : HallTests1
         Http(_bob, "/messages/send/" + Me.Id, "content", "好的");
         Assert.True(Wait(() => _chat.childCount == 3));
         Assert.Equal(new[] { "在吗", "来一局", "好的" }, Rows(_chat, "ContentBG/Text"));
+        // A new player's record shows no best role, and a chat with no history opens empty.
+        Click(_card, "SendMessagePar/QuitBtn");
+        Click(_list.GetChild(1));
+        Assert.True(Wait(() => Tx(_card, Inf + "Name/Text") == "carl"));
+        Click(_card, Inf + "Military/MoreMilitaryBtn");
+        Assert.Null(_card.FindChild("FriendsMulitary/GoodPlayer/Image").GetComponent<RawImage>().texture);
+        Click(_card, Inf + "SendMessage");
+        EngineHost.RunUntil(() => false, 0.5f);
+        Assert.Equal(0, _chat.childCount);
         Assert.Empty(H.Errors);
     }
 

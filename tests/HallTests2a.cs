@@ -220,6 +220,10 @@ public class HallTests2a : HallFrame2
         Assert.True(Wait(() => h.Hall.FindChild("Matching").gameObject.activeSelf));
         Server.Push(_me.Id.ToString(), "notify", "message", "{\"type\":801}");
         Assert.True(Wait(() => !h.Hall.FindChild("Matching").gameObject.activeSelf));
+        bool _cancelled = false;
+        PostToSevers.Instance.Cancel(_t => _cancelled = true);
+        Assert.True(Wait(() => _cancelled));
+        Assert.Empty(Server.State.MatchQueue);
     }
 
     [Fact]

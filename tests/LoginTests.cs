@@ -108,6 +108,19 @@ public class LoginTests : ServerFrame
     }
 
     [Fact]
+    public void SavedTokenWithTheServerUnreachableOpensTheLogin()
+    {
+        PlayerPrefs.SetString("token", "10001_stale");
+        System.Net.Sockets.TcpListener _closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        _closed.Start();
+        System.Environment.SetEnvironmentVariable("WOLFKILL_SERVER", _closed.LocalEndpoint.ToString());
+        _closed.Stop();
+        Scene0();
+        Assert.True(Wait(() => Shown("Login")));
+        Assert.Equal(0, SceneIndex);
+    }
+
+    [Fact]
     public void RegisterSwitchesPanelsAndShowsTheResult()
     {
         LoginScreen();

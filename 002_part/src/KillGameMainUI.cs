@@ -141,7 +141,7 @@ public class KillGameMainUI : MonoBehaviour
 	IEnumerator LoadPic(string _pic,string _name){
 		WWW _www = new WWW(_pic);
 		yield return _www;
-		if(_www.isDone){
+		if(_www.error == null){
 			if(!PublicResPool.totalTexture2DsDic.ContainsKey(_name))
 			{
 				PublicResPool.totalTexture2DsDic.Add(_name,_www.texture);
@@ -886,6 +886,8 @@ public class KillGameMainUI : MonoBehaviour
 					_chatContent.localPosition = _pos;
 					_chatContent.localScale = Vector2.one;
 				}
+				if (_messageContentTrans.childCount == 0)
+					return;
 				RectTransform _m = _messageContentTrans.parent as RectTransform;
 
 				float _presize = 0;
@@ -993,7 +995,7 @@ public class KillGameMainUI : MonoBehaviour
 				goodRole = "Witch";
 				break;
 			}
-			_luckyRole.texture = PublicResPool.totalTexture2DsDic [goodRole];
+			_luckyRole.texture = goodRole == null ? null : PublicResPool.totalTexture2DsDic [goodRole];
 			Button _yes = _firendsMulitary.FindChild ("Yes").GetComponent<Button> ();
 			_yes.onClick.RemoveAllListeners ();
 			_yes.onClick.AddListener (() => {
@@ -1456,7 +1458,7 @@ public class KillGameMainUI : MonoBehaviour
 		WWWForm _wwwform = new WWWForm ();
 		_wwwform.AddField ("file", "file");
 		_wwwform.AddField ("token", mUpLoadAvaterToken);
-		_wwwform.AddBinaryData ("file", _text.GetRawTextureData (), "picture", "image/png");
+		_wwwform.AddBinaryData ("file", _text.EncodeToPNG (), "picture", "image/png");
 
 		WWW _www = new WWW ("http://up-z2.qiniu.com", _wwwform);
 

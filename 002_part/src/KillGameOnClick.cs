@@ -984,7 +984,7 @@ public class KillGameOnClick : MonoBehaviour
     {
         var _www = new WWW("http://" + _str);
         yield return _www;
-        if (_www.isDone)
+        if (_www.error == null)
         {
             Debuger.Log("复盘资源链接" + _str);
             Debuger.Log("复盘资源下载完成" + _www.text);

@@ -75,9 +75,10 @@ public class PostToSevers : MonoBehaviour
     }
 
     /// <summary>
-    /// On Android, Escape is the back key, and it quits the app.
+    /// On Android, Escape is the back key, and it quits the app. It is read every frame, as key
+    /// presses are.
     /// </summary>
-    void FixedUpdate()
+    void Update()
     {
         if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape))
             Application.Quit();
@@ -200,7 +201,7 @@ public class PostToSevers : MonoBehaviour
 
     public void Cancel(Callback<string> _call)
     {
-        StartCoroutine(GetFromSever("matching/request_cancel", _call));
+        StartCoroutine(GetFromSever("/matching/request_cancel", _call));
     }
 
     /// <summary>
@@ -565,6 +566,7 @@ public class PostToSevers : MonoBehaviour
         {
             Debuger.Log(_www.error);
         }
+        _www.Dispose();
     }
 
     /// <summary>
@@ -609,6 +611,7 @@ public class PostToSevers : MonoBehaviour
         {
             Debuger.Log( _www.error);
         }
+        _www.Dispose();
     }
 
     /// <summary>
@@ -629,6 +632,7 @@ public class PostToSevers : MonoBehaviour
         {
             Debuger.Log(_www.error);
         }
+        _www.Dispose();
     }
 
     /// <summary>
@@ -649,6 +653,7 @@ public class PostToSevers : MonoBehaviour
         if (_www.error != null)
         {
             Debuger.Log("error:  " + _www.error);
+            transform.GetComponent<MainScencesUI>().enabled = true;
         }
         else
         {

@@ -32,8 +32,8 @@ namespace UnityEngine
             return false;
         }
 
-        // The stand-in decodes no pixels: the loaded file's bytes, or blank RGBA data.
-        public byte[] GetRawTextureData() { return mEncoded ?? new byte[width * height * 4]; }
+        // The stand-in keeps no pixels: the PNG the texture was loaded from, or blank data.
+        public byte[] EncodeToPNG() { return mEncoded ?? new byte[width * height * 4]; }
     }
 
     public sealed class Sprite : Object
