@@ -143,6 +143,7 @@ public class RoomTests2a : RoomGame
         Tap("GameUI/Witch/Kill");
         Tap("GameOperaUI/Cancel");
         Sent("{'action_type':5,'request_id':'w3','response':{'kill':-1,'save':false}}");
+        Assert.DoesNotContain("{'action_type':5,'request_id':'w3','response':-1}".Replace('\'', '"'), Server.ReceivedActions(R.Key));
         Assert.False(S.Game.requestDis.ContainsKey("Save") || On("PlayerInfor/OnClickMask"));
         // False answers at once, long before the timer would.
         Msg("{'event_type':11}");

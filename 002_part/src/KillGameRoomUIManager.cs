@@ -663,6 +663,8 @@ public class KillGameRoomUIManager : MonoBehaviour
         if (_isActivity)
         {
             _prefabs.gameObject.SetActive(true);
+            _leftClockwiseBtn.onClick.RemoveAllListeners();
+            _rightClockwiseBtn.onClick.RemoveAllListeners();
             _leftClockwiseBtn.onClick.AddListener(() =>
             {
                 // Left sends -1 and leaves only the Left option. Right sends 1 and leaves only
@@ -2700,9 +2702,8 @@ public class KillGameRoomUIManager : MonoBehaviour
             Transform _movePos = _playerPar.FindChild("Player_" + (i + 1));
             Debuger.Log(_ident.name + "     " + _movePos.name);
             string _identName = null;
-            // _count holds the active seat count, so cards are dealt to indices 0 through _count.
-            // A seat object missing for a card throws.
-            if (_count >= i)
+            // _count holds the active seat count, so cards are dealt to indices 0 through _count - 1.
+            if (_count > i)
             {
                 // Only the local player's card shows its face. The other cards fly face down.
                 if (_index == i)

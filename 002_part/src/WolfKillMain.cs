@@ -119,6 +119,7 @@ public class WolfKillMain : MonoBehaviour {
         {
             mCurrChosePlayer.interactable = true;
             mCurrChosePlayer.GetComponent<Outline>().enabled = false;
+            KillGameRoomUIManager.Instance.PlayerHighLightInGameChose(false, mCurrChosePlayer.transform);
             mCurrChosePlayer = null;
         }
         // Drops the confirm action so a later confirm cannot carry out the cancelled choice.
@@ -132,9 +133,9 @@ public class WolfKillMain : MonoBehaviour {
         }
         if (mCurrRequestName != null)
         {
-            // Elect_Down is also excluded here, alongside the two named in the existing comment.
-            // Any other pending request is answered with -1.
-            if (requestDis.ContainsKey(mCurrRequestName) && mCurrRequestName != "Speech_keep"&&mCurrRequestName!="Kill"&&mCurrRequestName!="Elect_Down")//说话时间保持请求和击杀请求不可被取消
+            // Elect_Down is also excluded here, alongside the two named in the existing comment,
+            // and Save, which is answered below. Any other pending request is answered with -1.
+            if (requestDis.ContainsKey(mCurrRequestName) && mCurrRequestName != "Speech_keep"&&mCurrRequestName!="Kill"&&mCurrRequestName!="Elect_Down"&&mCurrRequestName!="Save")//说话时间保持请求和击杀请求不可被取消
             {
                 WolfKillSocket.Instance.SendRequest(5, requestDis[mCurrRequestName],-1);
             }
@@ -451,6 +452,7 @@ public class WolfKillMain : MonoBehaviour {
         }
         mCurrSoundBtn.clipArray.Add(_www.audioClip);
         Debuger.Log(_www.audioClip.samples);
+        _www.Dispose();
     }
     /// <summary>
     /// 玩家点击

@@ -938,7 +938,7 @@ public class WolfKillSocket : MonoBehaviour
                 mSpeechRequest = e.data["request_id"].str;
                 Debuger.Log("收到SpeechRequest            :" + mSpeechRequest);
                 FileInfo t = new FileInfo(Application.persistentDataPath + "/321.aac");
-                if (t != null)
+                if (t.Exists)
                 {
 					RecordManager.Instance.SendFileToSever(Application.persistentDataPath + "/321.aac");
                 }
