@@ -108,18 +108,18 @@ public class ReplayTests : ServerFrame
             Enumerable.Range(1, 6).Select(n => _s.Seat(n).FindChild("Identity").GetComponent<RawImage>().texture.name));
         Assert.Equal(new[] { "c1", "c2" }, RecoverGame.Instance.mRecoverRecordArray.Keys);
 
-        // Villager view hides the roles and skips the private messages (and their waits).
+        // Villager view hides the roles and skips the private messages, keeping their recorded gaps.
         Layout.Click(Recover(_s, "SwitchView"));
         Assert.Equal("平民视角", _s.Text("RecoverBtn/SwitchView/Text"));
         Assert.False(_s.Seat(1).FindChild("Identity").gameObject.activeSelf);
-        Near(2.5f, At(() => _s.Ui.currentStaus == 2) - _start);
+        Near(5.5f, At(() => _s.Ui.currentStaus == 2) - _start);
         Assert.DoesNotContain(_s.Chat(0), _l => _l.Contains("你查看了"));
         Layout.Click(Recover(_s, "SwitchView"));
         Assert.True(_s.Seat(1).FindChild("Identity").gameObject.activeSelf);
 
         // Seat 1's clip plays; a click on seat 4 skips to that speech within a second.
         float _voice = At(() => Sound(_s) != null);
-        Near(5.5f, _voice - _start);
+        Near(8.5f, _voice - _start);
         Assert.Equal("c1", Sound(_s).GetComponent<AudioSource>().clip.name);
         Layout.Click(_s.Seat(4).FindChild("PlayerBorder").GetComponent<Button>());
         float _turn = At(() => _s.Text("Message/Text") == "4号玩家开始发言");
@@ -184,9 +184,9 @@ public class ReplayTests : ServerFrame
         Assert.InRange(_night - _click, 0f, 1.05f);
         Assert.Equal(new[] { "系统消息：你查看了5号的身份,他是一个狼人" }, _s.Chat(0));
         Near(3f, At(() => _s.Text("GameUI/GameType/Text") == "第2天白天") - _night);
-        // The last entry follows the one before it at once, whatever the recorded gap (1 s here).
+        // The last entry follows the one before it after the recorded gap (1 s here).
         float _day = At(() => _s.Ui.currentStaus == 4);
-        Near(0f, At(() => _s.Text("Message/Text") == "放逐投票") - _day);
+        Near(1f, At(() => _s.Text("Message/Text") == "放逐投票") - _day);
         Assert.Empty(_s.Errors);
     }
 
@@ -196,16 +196,30 @@ public class ReplayTests : ServerFrame
         RoomScene _s = Scene(9, "PlayerInfor_Nine");
         string _over = ",\"winner\":2,\"players_status\":[" + string.Join(",", Enumerable.Repeat("{\"alive\":1}", 9)) + "],\"roles\":[2,1,5,1,2,3,1,4,1]";
         RecoverGame.Instance.RecoverDataFromJson(Replay(E(3, 1000, ",\"status\":1"),
-            E(12, 2000, ",\"request_id\":\"s1\",\"timeout\":1000", false), E(14, 4000), E(57, 5000, _over)));
+            E(12, 2000, ",\"request_id\":\"s1\",\"timeout\":1000", false), E(14, 4000), Speech(4500, 0, "c1"), E(57, 5000, _over)));
         // The recorded seer prompt shows, but its turn has passed: no request, no pick, and no answer (nor error)
         // when its second runs out.
         At(() => _s.Text("Message/Text") == "预言家开始行动");
         Assert.False(_s.Game.requestDis.ContainsKey("Check") || _s.Room.FindChild("PlayerInfor/OnClickMask").gameObject.activeSelf);
         EngineHost.Run(1.1f);
         Assert.Empty(_s.Errors);
-        // Game over shows and the replay's game controls stay up.
+        // Game over shows after a last speech that has no closing entry, and the replay's game controls stay up.
         At(() => _s.Room.FindChild("GameOverUI").gameObject.activeSelf);
         Assert.True(_s.Game.isStartGame && _s.Room.FindChild("GameOperaUI").gameObject.activeSelf);
+        Assert.Empty(_s.Errors);
+    }
+
+    [Fact]
+    public void ASeatClickInAShortCampaignGapJumpsToThatCampaignSpeech()
+    {
+        RoomScene _s = Scene(9, "PlayerInfor_Nine");
+        RecoverGame.Instance.RecoverDataFromJson(Replay(E(3, 1000, ",\"status\":1"), E(14, 2000), E(15, 3000, ",\"status\":2"), E(24, 4000),
+            E(29, 5000, ",\"player\":0"), E(29, 6000, ",\"player\":1"), E(29, 7000, ",\"player\":3"), E(25, 8000),
+            E(39, 9000), E(35, 10000, ",\"player\":3"), E(40, 11000)));
+        At(() => _s.Text("Message/Text") == "1号玩家上警发言：");
+        Layout.Click(_s.Seat(4).FindChild("PlayerBorder").GetComponent<Button>());
+        At(() => _s.Text("Message/Text").StartsWith("4号"));
+        Assert.Equal("4号玩家上警发言：", _s.Text("Message/Text"));
         Assert.Empty(_s.Errors);
     }
 }

@@ -308,6 +308,7 @@ public class RecoverGame : MonoBehaviour
                     mRecoverRecordArray.Add(_name, _loadingRecord.GetAudioClipCompressed(false, AudioType.MPEG));
                     Debuger.Log("成功下载一段音频");
                 }
+                _loadingRecord.Dispose();
             }
         }
 
@@ -381,10 +382,9 @@ public class RecoverGame : MonoBehaviour
                 }
             }
             float timestamp = 0.0f;
-            // The last two entries get no wait. Neither does the second to last, so it runs
-            // straight into the final one. Timestamps are in milliseconds; the gap is divided by
-            // 1000 wherever it is used as seconds.
-            if (i < _json["raw"]["game_log"].Count - 2)
+            // Each entry but the last waits for the gap to the next one. Timestamps are in
+            // milliseconds; the gap is divided by 1000 wherever it is used as seconds.
+            if (i < _json["raw"]["game_log"].Count - 1)
             {
                 timestamp = _json["raw"]["game_log"][i + 1]["timestamp"].n;
                 _time = timestamp - _currTimestamp;
@@ -407,11 +407,9 @@ public class RecoverGame : MonoBehaviour
                 }
                 else
                 {
-                    // In villager view, private messages are skipped without being dispatched. The
-                    // reference timestamp still advances, so the next gap is measured from this
-                    // entry.
+                    // In villager view, private messages are skipped without being dispatched. Their
+                    // gap is still waited below, so the replay keeps the recorded time.
                     _currTimestamp = timestamp;
-                    continue;
                 }
             }
             else
@@ -424,10 +422,9 @@ public class RecoverGame : MonoBehaviour
                     ||(int)_event.data["event_type"].n == 45)
                 {
                     float _delTime = 0;
-                    // This looks ahead at most nine entries. If there is no match, _delTime stays
-                    // 0 and the cleanup fires at once. Near the end of the log, i + j can run past
-                    // the last entry.
-                    for (int j = 1; j < 10; j++)
+                    // This looks ahead at most nine entries, up to the end of the log. If there is
+                    // no match, _delTime stays 0 and the cleanup fires at once.
+                    for (int j = 1; j < 10 && i + j < _json["raw"]["game_log"].Count; j++)
                     {
                         if(_json["raw"]["game_log"][i+j]["event_type"].n == (int)_event.data["event_type"].n+1
                             || _json["raw"]["game_log"][i + j]["event_type"].n == (int)_event.data["event_type"].n + 2)
@@ -542,7 +539,7 @@ public class RecoverGame : MonoBehaviour
                         {
                             // currentStaus is set to twice the day number, e.g. day 3 gives 6.
                             KillGameRoomUIManager.Instance.currentStaus = mCurrentEventDay * 2;
-                            if (i != 0)
+                            if (i + 1 < _json["raw"]["game_log"].Count)
                             {
                                 _currTimestamp = _json["raw"]["game_log"][i + 1]["timestamp"].n;
                             }
@@ -647,7 +644,8 @@ public class RecoverGame : MonoBehaviour
                         {
                             _day++;
                             // Unlike the long-gap branch, this one counts up to the current day
-                            // itself and always searches for event 35.
+                            // itself; it searches for event 29 while the elect-speech window is
+                            // open, and 35 otherwise.
                             if (_day == mCurrentEventDay)
                             {
                                 _process = j;
@@ -660,7 +658,7 @@ public class RecoverGame : MonoBehaviour
                     {
                         SocketIOEvent _socketEvent2 = new SocketIOEvent("data",
                             _json["raw"]["game_log"][j]);
-                        if (_socketEvent2.data["event_type"].n == 35)
+                        if (_socketEvent2.data["event_type"].n == (mPassElectPlayerSound ? 29 : 35))
                         {
                             if (_socketEvent2.data["player"].n == _playerIndex - 1)
                             {
