@@ -42,8 +42,14 @@ public class GtoPay : MonoBehaviour
             }
 
             lblMessage = "AndroidJavaClass is OK!\n";
-            // If this throws, jo keeps its value from an earlier call.
+            // The previous activity reference is released first, so a failed lookup leaves jo null.
+            if (jo != null)
+            {
+                jo.Dispose();
+                jo = null;
+            }
             jo = playerActivity.CallStatic<AndroidJavaObject>("currentActivity");
+            playerActivity.Dispose();
 
         }
         catch (UnityException ex)
