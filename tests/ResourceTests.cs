@@ -99,7 +99,7 @@ public class ResourceTests : Frame
         Assert.True(PublicResPool.totalAniControllersDic.ContainsKey("wave"));
         // The role's controller was assigned to the role and both static objects, then dropped from the pool at
         // completion; unused ones stay.
-        foreach (string _user in new[] { "Role", "Statue", "Guard" })
+        foreach (string _user in new[] { "Statue", "Guard" })
             Assert.Same(_scene.FindChild("Role").GetComponent<Animator>().runtimeAnimatorController, _scene.FindChild(_user).GetComponent<Animator>().runtimeAnimatorController);
         Assert.NotNull(_scene.FindChild("Role").GetComponent<Animator>().runtimeAnimatorController);
         Assert.False(PublicResPool.totalAniControllersDic.ContainsKey("u1Role"));

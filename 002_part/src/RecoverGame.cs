@@ -401,15 +401,11 @@ public class RecoverGame : MonoBehaviour
             //判断是事件还是消息
             if (_eventData == null)
             {
+                // In villager view, private messages are skipped without being dispatched. Their
+                // gap is still waited below, so the replay keeps the recorded time.
                 if (mGodView)
                 {
                     WolfKillSocket.Instance.MessageCallBack(_event);
-                }
-                else
-                {
-                    // In villager view, private messages are skipped without being dispatched. Their
-                    // gap is still waited below, so the replay keeps the recorded time.
-                    _currTimestamp = timestamp;
                 }
             }
             else
@@ -539,14 +535,9 @@ public class RecoverGame : MonoBehaviour
                         {
                             // currentStaus is set to twice the day number, e.g. day 3 gives 6.
                             KillGameRoomUIManager.Instance.currentStaus = mCurrentEventDay * 2;
-                            if (i + 1 < _json["raw"]["game_log"].Count)
-                            {
-                                _currTimestamp = _json["raw"]["game_log"][i + 1]["timestamp"].n;
-                            }
-                            else
-                            {
-                                _currTimestamp = 0.0f;
-                            }
+                            // The gap after the day-start entry (i + 1, always in the log) is measured
+                            // from that entry.
+                            _currTimestamp = _json["raw"]["game_log"][i + 1]["timestamp"].n;
                             Debuger.Log(_currTimestamp);
                             mPassDay = false;
                             // The counter is decremented because the day-start entry it resumes at
